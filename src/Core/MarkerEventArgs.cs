@@ -1,0 +1,11 @@
+using System;
+
+namespace Core
+{
+  /// <summary>
+  /// Carries no data. Only the event itself signals something.
+  /// </summary>
+  internal class MarkerEventArgs : EventArgs
+  {
+  }
+}
