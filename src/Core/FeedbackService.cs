@@ -184,7 +184,7 @@ namespace Core
 
         public string GetSystemInfo()
         {
-            string cpu = new ServerResponse.CPU().CPUName;
+            string cpu = CPU.Instance.CPUName;
             return cpu;
         }
 

@@ -28,7 +28,7 @@ public class FeedbackFramework
         this.sender = new Core.FeedbackService();
         // The service's event is re-raised with this framework as sender, so subscribers never see
         // the inner service object.
-        sender.SendReportCompleted += (o, ev) => this.RaiseSendReportCompleted(ev);
+        sender.SendCompleted2 += (o, ev) => this.RaiseSendReportCompleted(ev);
     }
 
     #endregion
@@ -84,7 +84,7 @@ public class FeedbackFramework
     {
         // Completion is reported only through SendReportCompleted, which is wired to this same
         // sender in the constructor.
-        this.sender.SendReport(
+        this.sender.SendFeedback(
             userName,
             userEmail,
             description,
@@ -103,7 +103,7 @@ public class FeedbackFramework
         // A separate service instance is used here and in the other load and save methods, so
         // these calls do not touch the sender that handles sending and cancelling.
         var userDataCore = new Core.FeedbackService();
-        return userDataCore.LoadSystemInfo();
+        return userDataCore.GetSystemInfo();
     }
 
     /// <summary>
@@ -113,7 +113,7 @@ public class FeedbackFramework
     public string LoadLogs()
     {
         var userDataCore = new Core.FeedbackService();
-        return userDataCore.LoadLogs();
+        return userDataCore.GetLoggedInUser();
     }
 
     /// <summary>
@@ -123,7 +123,7 @@ public class FeedbackFramework
     public string LoadPreferences()
     {
         var userDataCore = new Core.FeedbackService();
-        return userDataCore.LoadPreferences();
+        return userDataCore.SerializeFormData();
     }
 
     /// <summary>
@@ -133,7 +133,7 @@ public class FeedbackFramework
     public void SaveForm(FeedbackFormData feedbackFormData)
     {
         var userDataCore = new Core.FeedbackService();
-        userDataCore.SaveForm(feedbackFormData);
+        userDataCore.SaveFormData(feedbackFormData);
     }
 
     /// <summary>
@@ -143,7 +143,7 @@ public class FeedbackFramework
     public FeedbackFormData LoadForm()
     {
         var userDataCore = new Core.FeedbackService();
-        return userDataCore.LoadForm();
+        return userDataCore.LoadFormData();
     }
 
     /// <summary>
@@ -152,7 +152,7 @@ public class FeedbackFramework
     public void CancelSendingFeedback()
     {
         // Only a send started through this framework's sender can be cancelled here.
-        this.sender.CancelSendingFeedback();
+        this.sender.Shutdown();
     }
 
     #endregion

@@ -1,0 +1,9 @@
+namespace Core
+{
+    internal enum Architecture
+    {
+        Unknown,
+        X86,
+        X64,
+    }
+}

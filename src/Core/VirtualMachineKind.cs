@@ -1,0 +1,14 @@
+namespace Core
+{
+    /// <summary>
+    /// Unknown must stay first: PlatformInfo.IsRecentRelease counts every later value.
+    /// </summary>
+    internal enum VirtualMachineKind
+    {
+        Unknown,
+        Intel,
+        Amd,
+        Ati,
+        Nvidia,
+    }
+}
