@@ -29,7 +29,7 @@ namespace BackEnd.Tests
                 SystemInformation = "system",
                 Email = "user@example.org",
                 UserName = "user",
-                Description = "it broke",
+                Description = "Grüße: it broke",
                 ReportType = (int)FeedbackTypes.BugReport,
                 AppRating = 4,
                 Files = new List<string> { "a.txt", "b.log" },

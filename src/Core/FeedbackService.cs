@@ -140,7 +140,7 @@ namespace Core
             // leaveOpen is true, so closing the GZipStream writes the gzip footer but keeps
             // memoryStream usable for the caller.
             GZipStream gZipStream = new GZipStream(memoryStream, CompressionMode.Compress, true);
-            byte[] bytes = Encoding.ASCII.GetBytes(data);
+            byte[] bytes = Encoding.UTF8.GetBytes(data);
             gZipStream.Write(bytes, 0, bytes.Length);
             // The GZipStream must be closed before memoryStream is rewound or read, or the
             // compressed data is incomplete.
@@ -170,7 +170,7 @@ namespace Core
                         }
                     }
                     while (num > 0);
-                    return Encoding.ASCII.GetString(memoryStream.ToArray());
+                    return Encoding.UTF8.GetString(memoryStream.ToArray());
                 }
             }
             finally

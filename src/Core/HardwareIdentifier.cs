@@ -47,19 +47,22 @@ namespace Core
             string result = string.Empty;
             try {
                 ManagementObjectSearcher searcher = Holder65.Invoke(StringTable.GetString(1436));
-                // The enumerator is disposed in finally because the loop exits early with break
-                // after the first item.
-                ManagementObjectCollection.ManagementObjectEnumerator enumerator = EnumeratorFactory.Call(SearcherRunner.Call(searcher));
+                ManagementObjectCollection collection = SearcherRunner.Call(searcher);
+                // The enumerator, the collection and the searcher are disposed in finally because
+                // the loop exits early with break after the first item.
+                ManagementObjectCollection.ManagementObjectEnumerator enumerator = EnumeratorFactory.Call(collection);
                 try {
                     while (EnumeratorAdvancer.Call(enumerator)) {
-                        ManagementObject item = ManagementObjectCast.Convert(EnumeratorCurrent.Call(enumerator));
-                        result = ProbeHolder65.Call(PropertyReader.Call(item, StringTable.GetString(1519)));
+                        using (ManagementObject item = ManagementObjectCast.Convert(EnumeratorCurrent.Call(enumerator)))
+                            result = ProbeHolder65.Call(PropertyReader.Call(item, StringTable.GetString(1519)));
                         break;
                     }
                 } finally {
                     if (enumerator != null) {
                         Xenon.Call(enumerator);
                     }
+                    Xenon.Call(collection);
+                    Xenon.Call(searcher);
                 }
                 result = Holder32.Call(result, StringTable.GetString(1534), "");
                 result = Holder32.Call(result, StringTable.GetString(310), "");

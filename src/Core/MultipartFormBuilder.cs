@@ -101,8 +101,13 @@ namespace Core
         byte[] buffer1 = new byte[keyValuePair.Value.Length];
         // Rewinds first, so a stream that was already read is still sent from its start.
         keyValuePair.Value.Seek(0, SeekOrigin.Begin);
-        int count = keyValuePair.Value.Read(buffer1, 0, buffer1.Length);
-        output.Write(buffer1, 0, buffer1.Length);
+        // Read may give back fewer bytes than asked for, so it is called until the buffer is full
+        // or the stream ends, and only the bytes read are written.
+        int count = 0;
+        int read;
+        while (count < buffer1.Length && (read = keyValuePair.Value.Read(buffer1, count, buffer1.Length - count)) > 0)
+          count += read;
+        output.Write(buffer1, 0, count);
       }
     }
   }

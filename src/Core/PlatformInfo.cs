@@ -321,8 +321,9 @@ namespace Core
         {
             // Returns the named property of the first BIOS object that has it, or null when none
             // does; an empty scope string uses the default management namespace.
-            var searcher = new ManagementObjectSearcher("", "select * from Win32_BIOS");
-            using (var enumerator = searcher.Get().GetEnumerator())
+            using (var searcher = new ManagementObjectSearcher("", "select * from Win32_BIOS"))
+            using (var collection = searcher.Get())
+            using (var enumerator = collection.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
@@ -347,8 +348,9 @@ namespace Core
         {
             // Returns the named property of the first processor object that has it, or null when
             // none does.
-            var searcher = new ManagementObjectSearcher("", "select * from Win32_processor");
-            using (var enumerator = searcher.Get().GetEnumerator())
+            using (var searcher = new ManagementObjectSearcher("", "select * from Win32_processor"))
+            using (var collection = searcher.Get())
+            using (var enumerator = collection.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
@@ -377,8 +379,10 @@ namespace Core
             // get memory size
             try
             {
-                var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_PhysicalMemory");
-                foreach (ManagementObject memory in searcher.Get())
+                using (var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_PhysicalMemory"))
+                using (var collection = searcher.Get())
+                foreach (ManagementObject memory in collection)
+                using (memory)
                 {
                     try
                     {
