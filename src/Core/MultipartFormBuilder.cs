@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Text;
+using DMFramework.NetCore.Misc;
 
 namespace Core
 {
@@ -96,18 +97,12 @@ namespace Core
         });
         byte[] bytes = Encoding.UTF8.GetBytes(s);
         output.Write(bytes, 0, bytes.Length);
-        // The buffer is sized from Length, so each stream must be seekable and report its length.
-        // A stream of Length 0 adds a part with an empty body.
-        byte[] buffer1 = new byte[keyValuePair.Value.Length];
+        // Each stream must be seekable. An empty stream adds a part with an empty body.
         // Rewinds first, so a stream that was already read is still sent from its start.
         keyValuePair.Value.Seek(0, SeekOrigin.Begin);
-        // Read may give back fewer bytes than asked for, so it is called until the buffer is full
-        // or the stream ends, and only the bytes read are written.
-        int count = 0;
-        int read;
-        while (count < buffer1.Length && (read = keyValuePair.Value.Read(buffer1, count, buffer1.Length - count)) > 0)
-          count += read;
-        output.Write(buffer1, 0, count);
+        // Reads to the end of the stream, however few bytes each Read gives back.
+        byte[] buffer1 = StreamUtils.StreamToByteArray(keyValuePair.Value, false);
+        output.Write(buffer1, 0, buffer1.Length);
       }
     }
   }
