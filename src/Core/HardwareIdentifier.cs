@@ -46,61 +46,61 @@ namespace Core
         {
             string result = string.Empty;
             try {
-                ManagementObjectSearcher searcher = Holder65.Invoke(StringTable.GetString(1436));
-                ManagementObjectCollection collection = SearcherRunner.Call(searcher);
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher(StringTable.GetString(1436));
+                ManagementObjectCollection collection = searcher.Get();
                 // The enumerator, the collection and the searcher are disposed in finally because
                 // the loop exits early with break after the first item.
-                ManagementObjectCollection.ManagementObjectEnumerator enumerator = EnumeratorFactory.Call(collection);
+                ManagementObjectCollection.ManagementObjectEnumerator enumerator = collection.GetEnumerator();
                 try {
-                    while (EnumeratorAdvancer.Call(enumerator)) {
-                        using (ManagementObject item = ManagementObjectCast.Convert(EnumeratorCurrent.Call(enumerator)))
-                            result = ProbeHolder65.Call(PropertyReader.Call(item, StringTable.GetString(1519)));
+                    while (enumerator.MoveNext()) {
+                        using (ManagementObject item = (ManagementObject)enumerator.Current)
+                            result = item[StringTable.GetString(1519)].ToString();
                         break;
                     }
                 } finally {
                     if (enumerator != null) {
-                        Xenon.Call(enumerator);
+                        enumerator.Dispose();
                     }
-                    Xenon.Call(collection);
-                    Xenon.Call(searcher);
+                    collection.Dispose();
+                    searcher.Dispose();
                 }
-                result = Holder32.Call(result, StringTable.GetString(1534), "");
-                result = Holder32.Call(result, StringTable.GetString(310), "");
-                result = TextTrimmer.Call(result);
+                result = result.Replace(StringTable.GetString(1534), "");
+                result = result.Replace(StringTable.GetString(310), "");
+                result = result.Trim();
             } catch {
                 result = string.Empty;
             }
-            if (!Holder14.Invoke(result)) {
+            if (!string.IsNullOrEmpty(result)) {
                 return result;
             }
             try {
-                RegistryKey key = NullRegistryKey.Value;
+                RegistryKey key = null;
                 string excluded;
                 string value;
                 try {
                     // Chooses the registry view from a runtime check, so the same key is read
                     // whichever view the process would get by default.
-                    key = ProbeHolder52.Invoke((RegistryHive)EmbeddedDataReader.ReadInt32(680), (RegistryView)(Holder71.Invoke() ? EmbeddedDataReader.ReadInt32(688) : EmbeddedDataReader.ReadInt32(684)));
-                    key = Holder66.Call(key, StringTable.GetString(1553), EmbeddedDataReader.ReadInt32(692) != 0);
+                    key = RegistryKey.OpenBaseKey((RegistryHive)EmbeddedDataReader.ReadInt32(680), (RegistryView)(Environment.Is64BitOperatingSystem ? EmbeddedDataReader.ReadInt32(688) : EmbeddedDataReader.ReadInt32(684)));
+                    key = key.OpenSubKey(StringTable.GetString(1553), EmbeddedDataReader.ReadInt32(692) != 0);
                     if (key != null) {
-                        excluded = Holder47.Call(key).Contains(StringTable.GetString(1642)) ? ProbeHolder65.Call(ProbeHolder40.Call(key, StringTable.GetString(1642))) : EmptyText.Value;
-                        value = Holder47.Call(key).Contains(StringTable.GetString(1661)) ? ProbeHolder65.Call(ProbeHolder40.Call(key, StringTable.GetString(1661))) : EmptyText.Value;
-                        if (!Holder14.Invoke(value)) {
-                            value = Holder32.Call(value, StringTable.GetString(1534), "");
-                            value = Holder32.Call(value, StringTable.GetString(310), "");
-                            if (!Holder14.Invoke(excluded)) {
+                        excluded = key.GetValueNames().Contains(StringTable.GetString(1642)) ? key.GetValue(StringTable.GetString(1642)).ToString() : string.Empty;
+                        value = key.GetValueNames().Contains(StringTable.GetString(1661)) ? key.GetValue(StringTable.GetString(1661)).ToString() : string.Empty;
+                        if (!string.IsNullOrEmpty(value)) {
+                            value = value.Replace(StringTable.GetString(1534), "");
+                            value = value.Replace(StringTable.GetString(310), "");
+                            if (!string.IsNullOrEmpty(excluded)) {
                                 // A second registry value names a substring that is removed from
                                 // the identifier, and it applies only when it is present.
-                                value = Holder32.Call(value, excluded, "");
+                                value = value.Replace(excluded, "");
                             }
-                            value = TextTrimmer.Call(value);
+                            value = value.Trim();
                         }
                         result = value;
-                        ProbeHolder12.Call(key);
+                        key.Close();
                     }
                 } catch {
                     if (key != null) {
-                        ProbeHolder12.Call(key);
+                        key.Close();
                     }
                 }
             } catch {

@@ -3,6 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using DMFramework.NetCore.Misc;
 using Microsoft.Win32;
 namespace Core
 {
@@ -15,10 +18,10 @@ namespace Core
     {
         private const string SidFileName = "SID.info";
         private const string SidValueName = "SID";
-        private static string productName = Holder30.Invoke();
-        private static string vendorName = ProbeHolder56.Invoke();
-        private static object syncRoot = ProbeHolder75.Invoke();
-        private static string cachedSid = EmptyText.Value;
+        private static string productName = Application.ProductName;
+        private static string vendorName = Application.CompanyName;
+        private static object syncRoot = new object();
+        private static string cachedSid = string.Empty;
         /// <summary>
         /// Built on first read under the lock and cached, so two threads can't each create and
         /// write a different new identifier. The cache is only reused once it is non-empty, so a
@@ -32,31 +35,30 @@ namespace Core
                 try {
                     // lockTaken is passed by reference, so the finally block releases the monitor
                     // only if it was really entered.
-                    MonitorGate.Invoke(lockObject = syncRoot, ref lockTaken);
-                    if (!Holder14.Invoke(cachedSid)) {
+                    Monitor.Enter(lockObject = syncRoot, ref lockTaken);
+                    if (!string.IsNullOrEmpty(cachedSid)) {
                         return cachedSid;
                     }
                     cachedSid = LoadOrCreateSid();
                     return cachedSid;
                 } finally {
                     if (lockTaken) {
-                        MonitorRelease.Invoke(lockObject);
+                        Monitor.Exit(lockObject);
                     }
                 }
             }
         }
         private static string GetSidFilePath()
         {
-            string folder = PathJoiner.Invoke(FolderLocator.Invoke((Environment.SpecialFolder)EmbeddedDataReader.ReadInt32(600)), ProbeHolder19.Invoke(vendorName, productName, StringTable.GetString(1003)));
-            if (!Holder21.Invoke(folder)) {
+            string folder = Path.Combine(Environment.GetFolderPath((Environment.SpecialFolder)EmbeddedDataReader.ReadInt32(600)), Path.Combine(vendorName, productName, StringTable.GetString(1003)));
+            if (!Directory.Exists(folder)) {
                 try {
-                    DirectoryInfo created = DirectoryCreator.Invoke(folder);
+                    Directory.CreateDirectory(folder);
                 } catch {
-                    ErrorReporter.Invoke(StringTable.GetString(1008));
+                    MBBase.Log(StringTable.GetString(1008));
                 }
             }
-            string path = PathJoiner.Invoke(folder, StringTable.GetString(1061));
-            return path;
+            return Path.Combine(folder, StringTable.GetString(1061));
         }
         /// <summary>
         /// When neither copy exists, a new identifier is created. When both copies match and pass
@@ -74,7 +76,7 @@ namespace Core
                 string registrySid = ReadSidFromRegistry();
                 // Copies that match but fail the checksum are replaced, because neither can be
                 // used to restore the other.
-                if (Holder48.Invoke(fileSid, registrySid)) {
+                if (fileSid == registrySid) {
                     if (IsValidSid(fileSid)) {
                         return ExtractSid(fileSid);
                     }
@@ -101,7 +103,7 @@ namespace Core
         /// </summary>
         private static string CreateSid()
         {
-            string sid = GuidFactory.Invoke().ToString();
+            string sid = Guid.NewGuid().ToString();
             WriteSidToFile(sid);
             WriteSidToRegistry(sid);
             return sid;
@@ -111,20 +113,20 @@ namespace Core
             string path = GetSidFilePath();
             // Either store being present counts as stored, so a single lost copy is restored and
             // not regenerated.
-            if (FileCheck.Invoke(path) || !Holder14.Invoke(ReadSidFromRegistry())) {
+            if (File.Exists(path) || !string.IsNullOrEmpty(ReadSidFromRegistry())) {
                 return EmbeddedDataReader.ReadInt32(604) != 0;
             }
             return EmbeddedDataReader.ReadInt32(608) != 0;
         }
         private static string ReadSidFromFile()
         {
-            string sid = EmptyText.Value;
+            string sid = string.Empty;
             string path = GetSidFilePath();
             try {
-                byte[] data = FileReader.Invoke(path);
-                sid = BytesDecoder.Call(EncodingProvider.Invoke(), data);
+                byte[] data = File.ReadAllBytes(path);
+                sid = Encoding.UTF8.GetString(data);
             } catch {
-                ErrorReporter.Invoke(StringTable.GetString(1078));
+                MBBase.Log(StringTable.GetString(1078));
             }
             return sid;
         }
@@ -132,33 +134,33 @@ namespace Core
         {
             // Every failure yields the empty text, which IsValidSid rejects, so the caller falls
             // through to the other copy or to a new identifier.
-            string sid = EmptyText.Value;
-            RegistryKey key = NullRegistryKey.Value;
+            string sid = string.Empty;
+            RegistryKey key = null;
             try {
-                key = Holder66.Call(Registry.CurrentUser, KeyPathBuilder.Invoke(StringTable.GetString(1115), productName), EmbeddedDataReader.ReadInt32(612) != 0);
+                key = Registry.CurrentUser.OpenSubKey(string.Concat(StringTable.GetString(1115), productName), EmbeddedDataReader.ReadInt32(612) != 0);
                 if (key == null) {
-                    key = Onyx.Call(Registry.CurrentUser, KeyPathBuilder.Invoke(StringTable.GetString(1115), productName));
+                    key = Registry.CurrentUser.CreateSubKey(string.Concat(StringTable.GetString(1115), productName));
                 }
                 if (key != null) {
                     // A missing value returns early, so a key without the value reads as no
                     // identifier.
-                    if (!Holder47.Call(key).Contains(StringTable.GetString(1140))) {
-                        return EmptyText.Value;
+                    if (!key.GetValueNames().Contains(StringTable.GetString(1140))) {
+                        return string.Empty;
                     }
-                    object value = ProbeHolder40.Call(key, StringTable.GetString(1140));
+                    object value = key.GetValue(StringTable.GetString(1140));
                     if (value != null) {
                         try {
-                            byte[] data = ByteArrayCast.Convert(value);
-                            sid = BytesDecoder.Call(EncodingProvider.Invoke(), data);
+                            byte[] data = (byte[])value;
+                            sid = Encoding.UTF8.GetString(data);
                         } catch {
-                            return EmptyText.Value;
+                            return string.Empty;
                         }
                     }
                 }
             } catch {
             } finally {
                 if (key != null) {
-                    ProbeHolder12.Call(key);
+                    key.Close();
                 }
             }
             return sid;
@@ -170,22 +172,22 @@ namespace Core
         /// </summary>
         private static bool IsValidSid(string value)
         {
-            if (Holder14.Invoke(value)) {
+            if (string.IsNullOrEmpty(value)) {
                 return EmbeddedDataReader.ReadInt32(616) != 0;
             }
-            if (TextLength.Call(value) <= EmbeddedDataReader.ReadInt32(620)) {
+            if (value.Length <= EmbeddedDataReader.ReadInt32(620)) {
                 return EmbeddedDataReader.ReadInt32(624) != 0;
             }
-            string payload = TextSlicer.Call(value, EmbeddedDataReader.ReadInt32(628), TextLength.Call(value) - EmbeddedDataReader.ReadInt32(632));
-            string checksum = TextHead.Call(value, TextLength.Call(value) - EmbeddedDataReader.ReadInt32(636));
-            byte[] bytes = ProbeHolder47.Call(EncodingProvider.Invoke(), Utf8Decoder.Invoke(payload, StringTable.GetString(1147)));
-            HashAlgorithm algorithm = ProbeHolder71.Invoke();
-            byte[] hash = ProbeHolder35.Call(algorithm, bytes);
-            StringBuilder builder = BuilderFactory.Invoke();
-            for (int index = EmbeddedDataReader.ReadInt32(640); index < ArrayLength.Count(hash); index += EmbeddedDataReader.ReadInt32(644)) {
-                BuilderAppender.Call(builder, Holder44.Invoke(ref hash[index], StringTable.GetString(95)));
+            string payload = value.Substring(EmbeddedDataReader.ReadInt32(628), value.Length - EmbeddedDataReader.ReadInt32(632));
+            string checksum = value.Substring(value.Length - EmbeddedDataReader.ReadInt32(636));
+            byte[] bytes = Encoding.UTF8.GetBytes(string.Concat(payload, StringTable.GetString(1147)));
+            HashAlgorithm algorithm = SHA256.Create();
+            byte[] hash = algorithm.ComputeHash(bytes);
+            StringBuilder builder = new StringBuilder();
+            for (int index = EmbeddedDataReader.ReadInt32(640); index < hash.Length; index += EmbeddedDataReader.ReadInt32(644)) {
+                builder.Append(hash[index].ToString(StringTable.GetString(95)));
             }
-            if (Holder50.Invoke(checksum, ProbeHolder65.Call(builder))) {
+            if (string.Equals(checksum, builder.ToString())) {
                 return EmbeddedDataReader.ReadInt32(648) != 0;
             }
             return EmbeddedDataReader.ReadInt32(652) != 0;
@@ -196,7 +198,7 @@ namespace Core
         /// </summary>
         private static string ExtractSid(string value)
         {
-            return TextSlicer.Call(value, EmbeddedDataReader.ReadInt32(656), TextLength.Call(value) - EmbeddedDataReader.ReadInt32(660));
+            return value.Substring(EmbeddedDataReader.ReadInt32(656), value.Length - EmbeddedDataReader.ReadInt32(660));
         }
         /// <summary>
         /// Each hash byte is formatted and appended in order. The result must match what IsValidSid
@@ -204,15 +206,15 @@ namespace Core
         /// </summary>
         private static string SignSid(string value)
         {
-            string signed = EmptyText.Value;
-            byte[] bytes = ProbeHolder47.Call(EncodingProvider.Invoke(), Utf8Decoder.Invoke(value, StringTable.GetString(1147)));
-            HashAlgorithm algorithm = ProbeHolder71.Invoke();
-            byte[] hash = ProbeHolder35.Call(algorithm, bytes);
-            StringBuilder builder = BuilderFactory.Invoke();
-            for (int index = EmbeddedDataReader.ReadInt32(664); index < ArrayLength.Count(hash); index += EmbeddedDataReader.ReadInt32(668)) {
-                BuilderAppender.Call(builder, Holder44.Invoke(ref hash[index], StringTable.GetString(95)));
+            string signed = string.Empty;
+            byte[] bytes = Encoding.UTF8.GetBytes(string.Concat(value, StringTable.GetString(1147)));
+            HashAlgorithm algorithm = SHA256.Create();
+            byte[] hash = algorithm.ComputeHash(bytes);
+            StringBuilder builder = new StringBuilder();
+            for (int index = EmbeddedDataReader.ReadInt32(664); index < hash.Length; index += EmbeddedDataReader.ReadInt32(668)) {
+                builder.Append(hash[index].ToString(StringTable.GetString(95)));
             }
-            signed = Utf8Decoder.Invoke(value, ProbeHolder65.Call(builder));
+            signed = string.Concat(value, builder.ToString());
             return signed;
         }
         private static void WriteSidToFile(string value)
@@ -220,9 +222,9 @@ namespace Core
             try {
                 string signed = SignSid(value);
                 string path = GetSidFilePath();
-                Umber.Invoke(path, ProbeHolder47.Call(EncodingProvider.Invoke(), signed));
+                File.WriteAllBytes(path, Encoding.UTF8.GetBytes(signed));
             } catch {
-                ErrorReporter.Invoke(StringTable.GetString(1188));
+                MBBase.Log(StringTable.GetString(1188));
             }
         }
         /// <summary>
@@ -232,20 +234,20 @@ namespace Core
         private static void WriteSidToRegistry(string value)
         {
             string signed = SignSid(value);
-            RegistryKey key = NullRegistryKey.Value;
+            RegistryKey key = null;
             try {
-                key = Holder66.Call(Registry.CurrentUser, KeyPathBuilder.Invoke(StringTable.GetString(1115), productName), EmbeddedDataReader.ReadInt32(672) != 0);
+                key = Registry.CurrentUser.OpenSubKey(string.Concat(StringTable.GetString(1115), productName), EmbeddedDataReader.ReadInt32(672) != 0);
                 if (key == null) {
-                    key = Onyx.Call(Registry.CurrentUser, KeyPathBuilder.Invoke(StringTable.GetString(1115), productName));
+                    key = Registry.CurrentUser.CreateSubKey(string.Concat(StringTable.GetString(1115), productName));
                 }
                 if (key != null) {
-                    RegistryValueWriter.Call(key, StringTable.GetString(1140), ProbeHolder47.Call(EncodingProvider.Invoke(), signed), (RegistryValueKind)EmbeddedDataReader.ReadInt32(676));
+                    key.SetValue(StringTable.GetString(1140), Encoding.UTF8.GetBytes(signed), (RegistryValueKind)EmbeddedDataReader.ReadInt32(676));
                 }
             } catch {
-                ErrorReporter.Invoke(StringTable.GetString(1239));
+                MBBase.Log(StringTable.GetString(1239));
             } finally {
                 if (key != null) {
-                    ProbeHolder12.Call(key);
+                    key.Close();
                 }
             }
         }
