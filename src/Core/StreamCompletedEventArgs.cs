@@ -16,10 +16,10 @@ namespace Core
     }
 
     /// <summary>
-    /// Cancelled is true only when error is the same reference as ProbeHolder11.PendingException.
+    /// Cancelled is true only when error is the same reference as CancelledSend.Error.
     /// </summary>
     public StreamCompletedEventArgs(Stream content, Exception error)
-      : this(content, (object) error == (object) ProbeHolder11.PendingException)
+      : this(content, error == CancelledSend.Error)
     {
       this.error = error;
     }

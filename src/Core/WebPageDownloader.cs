@@ -42,7 +42,7 @@ namespace Core
         }
 
         /// <summary>
-        /// Stops the send in flight; its Completed carries ProbeHolder11.PendingException.
+        /// Stops the send in flight; its Completed carries CancelledSend.Error.
         /// </summary>
         public void KillProcess()
         {
@@ -76,7 +76,7 @@ namespace Core
             }
             catch (Exception ex)
             {
-                e = new StreamCompletedEventArgs(null, this.killed ? ProbeHolder11.PendingException : ex);
+                e = new StreamCompletedEventArgs(null, this.killed ? CancelledSend.Error : ex);
             }
             this.request = null;
             EventHandler<StreamCompletedEventArgs> handler = this.Completed;

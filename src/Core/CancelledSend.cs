@@ -2,11 +2,11 @@ using System;
 
 namespace Core
 {
-    internal static class ProbeHolder11
+    internal static class CancelledSend
     {
         /// <summary>
         /// The one instance that marks a cancelled send.
         /// </summary>
-        internal static readonly Exception PendingException = new OperationCanceledException();
+        internal static readonly Exception Error = new OperationCanceledException();
     }
 }
