@@ -64,11 +64,11 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void KillProcessOnAHeldSendCompletesCancelled()
+        public void CancelSendOnAHeldSendCompletesCancelled()
         {
             this.downloader.StartSendFeedbackAsynchronous("send", Encoding.ASCII.GetBytes("body"), true);
             this.listener.GetContext();
-            this.downloader.KillProcess();
+            this.downloader.CancelSend();
 
             Assert.True(this.completed.WaitOne(20000));
             Assert.True(this.result.Cancelled);

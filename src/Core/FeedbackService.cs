@@ -31,13 +31,13 @@ namespace Core
             this.Downloader.Completed += new EventHandler<StreamCompletedEventArgs>(this.Downloader_Completed);
         }
 
-        public event EventHandler<SendFeedbackCompletedEventArgs> SendCompleted2;
+        public event EventHandler<SendFeedbackCompletedEventArgs> SendCompleted;
 
         protected virtual void OnSendCompleted(SendFeedbackCompletedEventArgs e)
         {
             // Copy the handler to a local so an unsubscribe between the null check and the call
             // cannot make it null.
-            EventHandler<SendFeedbackCompletedEventArgs> eventHandler = this.SendCompleted2;
+            EventHandler<SendFeedbackCompletedEventArgs> eventHandler = this.SendCompleted;
             if (eventHandler != null)
             {
                 eventHandler(this, e);
@@ -45,28 +45,24 @@ namespace Core
         }
 
         /// <summary>
-        /// The upload is asynchronous. The result arrives through SendCompleted2.
+        /// The upload is asynchronous. The result arrives through SendCompleted.
         /// </summary>
-        public void SendFeedback(string additionalData, string email, string message, int type, int bugLevel = 0, List<string> attachments = null, bool useVersion = true)
+        public void SendFeedback(string additionalData, string email, string message, int type, int bugLevel = 0, List<string> attachments = null, bool sendAnonymousInfo = true)
         {
-            Dictionary<string, Stream> dictionary = new Dictionary<string, Stream>();
+            Dictionary<string, Stream> files = new Dictionary<string, Stream>();
             FormFieldSet formFieldSet = new FormFieldSet();
             formFieldSet.MachineName = Environment.MachineName;
             string productName = Application.ProductName;
-            string text;
+            string adminSuffix;
             if (!MBBase.IsAdmin())
             {
-                text = "";
+                adminSuffix = "";
             }
             else
             {
-                text = StringTable.GetString(2776);
+                adminSuffix = StringTable.GetString(2776);
             }
-            formFieldSet.ProductName = string.Concat(new string[]
-            {
-                productName,
-                text
-            });
+            formFieldSet.ProductName = string.Concat(productName, adminSuffix);
             formFieldSet.ProductVersion = Application.ProductVersion;
             formFieldSet.AdditionalData = additionalData;
             formFieldSet.Email = email;
@@ -81,18 +77,18 @@ namespace Core
                 formFieldSet.BugLevel = bugLevel.ToString();
             }
             // When this is false, LoggedInUser, SystemInfo and FormData keep their default values.
-            if (useVersion)
+            if (sendAnonymousInfo)
             {
-                formFieldSet.LoggedInUser = this.GetLoggedInUser();
+                formFieldSet.LoggedInUser = this.GetDisplayAdapterName();
                 formFieldSet.SystemInfo = this.GetSystemInfo();
-                formFieldSet.FormData = this.SerializeFormData();
+                formFieldSet.FormData = this.SerializeMemoryStats();
             }
             DateTime utcNow = DateTime.UtcNow;
             // Milliseconds since the Unix epoch, for example 1970-01-01 00:00:01 UTC gives "1000".
-            long num = (long)(utcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
-            formFieldSet.Timestamp = num.ToString();
-            string text2 = JsonConvert.SerializeObject(formFieldSet);
-            dictionary.Add(StringTable.GetString(2782), this.GetCompressedStream(text2));
+            long milliseconds = (long)(utcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+            formFieldSet.Timestamp = milliseconds.ToString();
+            string json = JsonConvert.SerializeObject(formFieldSet);
+            files.Add(StringTable.GetString(2782), this.GetCompressedStream(json));
             if (attachments != null)
             {
                 foreach (string key in attachments)
@@ -100,10 +96,10 @@ namespace Core
                     // Attachments are keyed by file name only, so two paths with the same file
                     // name make Dictionary.Add throw ArgumentException. Files are opened read-only
                     // and shared for reading.
-                    dictionary.Add(Path.GetFileName(key), new FileStream(key, FileMode.Open, FileAccess.Read, FileShare.Read));
+                    files.Add(Path.GetFileName(key), new FileStream(key, FileMode.Open, FileAccess.Read, FileShare.Read));
                 }
             }
-            MultipartFormBuilder formBuilder = new MultipartFormBuilder(this.URL, null, dictionary);
+            MultipartFormBuilder formBuilder = new MultipartFormBuilder(this.URL, null, files);
             byte[] data = formBuilder.Build();
             // The leading bytes of the built body are copied out and parsed as text to get the
             // request headers. Array.Copy throws if the copy length exceeds the body or this
@@ -123,7 +119,7 @@ namespace Core
         private void Downloader_Completed(object sender, StreamCompletedEventArgs e)
         {
             // Logs e.Error whenever the send was not cancelled, including when it is null.
-            // SendCompleted2 is raised in every case.
+            // SendCompleted is raised in every case.
             if (!e.Cancelled)
             {
                 MBBase.Log(StringTable.GetString(2952), new object[]
@@ -150,26 +146,26 @@ namespace Core
             return memoryStream;
         }
 
-        private string DecompressStream(byte[] compressedSteam)
+        private string DecompressStream(byte[] compressedData)
         {
-            GZipStream gZipStream = new GZipStream(new MemoryStream(compressedSteam), CompressionMode.Decompress);
+            GZipStream gZipStream = new GZipStream(new MemoryStream(compressedData), CompressionMode.Decompress);
             try
             {
-                byte[] array = new byte[8193];
+                byte[] buffer = new byte[8193];
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
-                    int num;
+                    int count;
                     do
                     {
                         // Reads at most 8192 bytes per pass. The loop ends when Read returns 0 at
                         // the end of the stream.
-                        num = gZipStream.Read(array, 0, 8192);
-                        if (num > 0)
+                        count = gZipStream.Read(buffer, 0, 8192);
+                        if (count > 0)
                         {
-                            memoryStream.Write(array, 0, num);
+                            memoryStream.Write(buffer, 0, count);
                         }
                     }
-                    while (num > 0);
+                    while (count > 0);
                     return Encoding.UTF8.GetString(memoryStream.ToArray());
                 }
             }
@@ -184,11 +180,10 @@ namespace Core
 
         public string GetSystemInfo()
         {
-            string cpu = CPU.Instance.CPUName;
-            return cpu;
+            return CPU.Instance.CPUName;
         }
 
-        public string GetLoggedInUser()
+        public string GetDisplayAdapterName()
         {
             if (!(null == Screen.PrimaryScreen))
             {
@@ -212,7 +207,7 @@ namespace Core
             return string.Empty;
         }
 
-        public string SerializeFormData()
+        public string SerializeMemoryStats()
         {
             return JsonConvert.SerializeObject(RAM.GetMemoryStats(), (Formatting)EmbeddedDataReader.ReadInt32(1940));
         }
@@ -224,20 +219,20 @@ namespace Core
             formData.Password = this.GetChecksum(formData);
             string data = JsonConvert.SerializeObject(formData);
             Stream compressedStream = this.GetCompressedStream(data);
-            byte[] array = StreamUtils.StreamToByteArray(compressedStream, false);
-            this.RegistryWriteBinary(this.FormDataFilename, array);
+            byte[] compressedData = StreamUtils.StreamToByteArray(compressedStream, false);
+            this.RegistryWriteBinary(this.FormDataFilename, compressedData);
         }
 
         internal FeedbackFormData LoadFormData()
         {
-            byte[] compressedSteam = this.RegistryReadBinary(this.FormDataFilename);
+            byte[] compressedData = this.RegistryReadBinary(this.FormDataFilename);
             // Null covers both a missing registry key and a missing or empty value.
-            if (compressedSteam == null || compressedSteam.Length == 0)
+            if (compressedData == null || compressedData.Length == 0)
             {
                 return null;
             }
-            string value = this.DecompressStream(compressedSteam);
-            FeedbackFormData result = JsonConvert.DeserializeObject<FeedbackFormData>(value);
+            string json = this.DecompressStream(compressedData);
+            FeedbackFormData result = JsonConvert.DeserializeObject<FeedbackFormData>(json);
             string checksum = this.GetChecksum(result);
             // On a mismatch the saved form is discarded by returning null rather than throwing.
             if (string.Equals(checksum, result.Password))
@@ -252,21 +247,19 @@ namespace Core
             // Only SystemInformation, Password and Email feed the checksum, so changes to other
             // saved fields still pass the check in LoadFormData. string.Concat treats null parts
             // as empty.
-            string s = string.Concat(new string[]
-            {
+            string text = string.Concat(
                 feedbackFormData.SystemInformation,
                 this.Password,
-                feedbackFormData.Email
-            });
-            byte[] bytes = Encoding.ASCII.GetBytes(s);
+                feedbackFormData.Email);
+            byte[] bytes = Encoding.ASCII.GetBytes(text);
             HashAlgorithm hashAlgorithm = SHA256.Create();
-            byte[] array = hashAlgorithm.ComputeHash(bytes);
+            byte[] hash = hashAlgorithm.ComputeHash(bytes);
             StringBuilder stringBuilder = new StringBuilder();
-            int num = 0;
-            while (num < (int)array.Length)
+            int index = 0;
+            while (index < hash.Length)
             {
-                stringBuilder.Append(array[num].ToString(StringTable.GetString(95)));
-                num += 1;
+                stringBuilder.Append(hash[index].ToString(StringTable.GetString(95)));
+                index += 1;
             }
             return stringBuilder.ToString();
         }
@@ -314,14 +307,14 @@ namespace Core
             }
             // A missing value comes back as an empty array, which LoadFormData treats as no saved
             // data.
-            byte[] array = (byte[])registryKey.GetValue(name, new byte[0]);
+            byte[] data = (byte[])registryKey.GetValue(name, new byte[0]);
             registryKey.Close();
-            return array;
+            return data;
         }
 
-        public void Shutdown()
+        public void CancelSendingFeedback()
         {
-            this.Downloader.KillProcess();
+            this.Downloader.CancelSend();
         }
     }
 }

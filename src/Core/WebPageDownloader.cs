@@ -12,7 +12,7 @@ namespace Core
     {
         private string address;
         private WebRequest request;
-        private bool killed;
+        private bool cancelled;
 
         public event EventHandler<StreamCompletedEventArgs> Completed;
 
@@ -34,7 +34,7 @@ namespace Core
         public void StartSendFeedbackAsynchronous(string eventName, byte[] data, bool isBackground)
         {
             Uri uri = new Uri(this.address);
-            this.killed = false;
+            this.cancelled = false;
             Thread thread = new Thread(() => this.Send(uri, data));
             thread.Name = eventName;
             thread.IsBackground = isBackground;
@@ -44,9 +44,9 @@ namespace Core
         /// <summary>
         /// Stops the send in flight; its Completed carries CancelledSend.Error.
         /// </summary>
-        public void KillProcess()
+        public void CancelSend()
         {
-            this.killed = true;
+            this.cancelled = true;
             WebRequest current = this.request;
             if (current != null)
             {
@@ -59,8 +59,8 @@ namespace Core
             WebRequest webRequest = base.GetWebRequest(address);
             webRequest.Timeout = (int)this.Timeout.TotalMilliseconds;
             this.request = webRequest;
-            // A kill that came before the request existed still stops it.
-            if (this.killed)
+            // A cancel that came before the request existed still stops it.
+            if (this.cancelled)
             {
                 webRequest.Abort();
             }
@@ -76,7 +76,7 @@ namespace Core
             }
             catch (Exception ex)
             {
-                e = new StreamCompletedEventArgs(null, this.killed ? CancelledSend.Error : ex);
+                e = new StreamCompletedEventArgs(null, this.cancelled ? CancelledSend.Error : ex);
             }
             this.request = null;
             EventHandler<StreamCompletedEventArgs> handler = this.Completed;

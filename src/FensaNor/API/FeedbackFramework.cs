@@ -28,7 +28,7 @@ public class FeedbackFramework
         this.sender = new Core.FeedbackService();
         // The service's event is re-raised with this framework as sender, so subscribers never see
         // the inner service object.
-        sender.SendCompleted2 += (o, ev) => this.RaiseSendReportCompleted(ev);
+        sender.SendCompleted += (o, ev) => this.RaiseSendReportCompleted(ev);
     }
 
     #endregion
@@ -113,7 +113,7 @@ public class FeedbackFramework
     public string LoadLogs()
     {
         var userDataCore = new Core.FeedbackService();
-        return userDataCore.GetLoggedInUser();
+        return userDataCore.GetDisplayAdapterName();
     }
 
     /// <summary>
@@ -123,7 +123,7 @@ public class FeedbackFramework
     public string LoadPreferences()
     {
         var userDataCore = new Core.FeedbackService();
-        return userDataCore.SerializeFormData();
+        return userDataCore.SerializeMemoryStats();
     }
 
     /// <summary>
@@ -152,7 +152,7 @@ public class FeedbackFramework
     public void CancelSendingFeedback()
     {
         // Only a send started through this framework's sender can be cancelled here.
-        this.sender.Shutdown();
+        this.sender.CancelSendingFeedback();
     }
 
     #endregion
