@@ -211,12 +211,12 @@ namespace Core
                 }
             }
         }
-        private static Architecture? edition;
-        public static Architecture Edition
+        private static Architecture? processorArchitecture;
+        public static Architecture ProcessorArchitecture
         {
             get
             {
-                if (!edition.HasValue)
+                if (!processorArchitecture.HasValue)
                 {
                     try
                     {
@@ -238,13 +238,13 @@ namespace Core
                             // other than the three listed is unknown.
                             case PROCESSOR_ARCHITECTURE_AMD64:
                             case PROCESSOR_ARCHITECTURE_IA64:
-                                edition = Architecture.X64;
+                                processorArchitecture = Architecture.X64;
                                 break;
                             case PROCESSOR_ARCHITECTURE_INTEL:
-                                edition = Architecture.X86;
+                                processorArchitecture = Architecture.X86;
                                 break;
                             default:
-                                edition = Architecture.Unknown;
+                                processorArchitecture = Architecture.Unknown;
                                 break;
                         }
                     }
@@ -254,70 +254,70 @@ namespace Core
                     }
                 }
                 // If the native call threw, nothing is cached and the next read tries again.
-                if (!edition.HasValue)
+                if (!processorArchitecture.HasValue)
                 {
                     return Architecture.Unknown;
                 }
                 else
                 {
-                    return edition.Value;
+                    return processorArchitecture.Value;
                 }
             }
         }
-        private static VirtualMachineKind? release;
-        public static VirtualMachineKind Release
+        private static VirtualMachineKind? vendor;
+        public static VirtualMachineKind Vendor
         {
             get
             {
-                if (!release.HasValue)
+                if (!vendor.HasValue)
                 {
                     try
                     {
-                        // Despite its name, this reads a property of the first processor object,
-                        // and the text is matched against vendor names without regard to case.
-                        var boardInfo = GetBoardSerialNumber();
-                        if (boardInfo != null)
+                        // The processor's name is matched against vendor names without regard to
+                        // case.
+                        var processorName = GetProcessorName();
+                        if (processorName != null)
                         {
-                            boardInfo = boardInfo.ToLower();
+                            processorName = processorName.ToLower();
                             // The checks run in order, so text holding more than one vendor name
                             // takes the first match.
-                            if (boardInfo.Contains("intel"))
-                                release = VirtualMachineKind.Intel;
-                            else if (boardInfo.Contains("amd"))
-                                release = VirtualMachineKind.Amd;
-                            else if (boardInfo.Contains("ati"))
-                                release = VirtualMachineKind.Ati;
-                            else if (boardInfo.Contains("nvidia"))
-                                release = VirtualMachineKind.Nvidia;
+                            if (processorName.Contains("intel"))
+                                vendor = VirtualMachineKind.Intel;
+                            else if (processorName.Contains("amd"))
+                                vendor = VirtualMachineKind.Amd;
+                            else if (processorName.Contains("ati"))
+                                vendor = VirtualMachineKind.Ati;
+                            else if (processorName.Contains("nvidia"))
+                                vendor = VirtualMachineKind.Nvidia;
                             else
-                                release = VirtualMachineKind.Unknown;
+                                vendor = VirtualMachineKind.Unknown;
                         }
                         else
                         {
-                            release = VirtualMachineKind.Unknown;
+                            vendor = VirtualMachineKind.Unknown;
                         }
                     }
                     catch
                     {
                         // Unlike the other properties, a failure is cached as unknown, so the
                         // query is never repeated.
-                        release = VirtualMachineKind.Unknown;
+                        vendor = VirtualMachineKind.Unknown;
                     }
                 }
-                return release.Value;
+                return vendor.Value;
             }
         }
 
-        public static bool IsRecentRelease
+        public static bool IsKnownVendor
         {
             get
             {
                 // Relies on the enum order: every value declared after Unknown counts as true.
-                return Release > VirtualMachineKind.Unknown;
+                return Vendor > VirtualMachineKind.Unknown;
             }
         }
 
-        public static String GetProcessorId()
+        public static String GetBiosId()
         {
             // Returns the named property of the first BIOS object that has it, or null when none
             // does; an empty scope string uses the default management namespace.
@@ -332,8 +332,8 @@ namespace Core
                     {
                         // A missing or null property throws here, and the loop moves on to the
                         // next object.
-                        String processorId = managementObject[StringTable.GetString(1847)].ToString();
-                        return processorId;
+                        String biosId = managementObject[StringTable.GetString(1847)].ToString();
+                        return biosId;
                     }
                     catch
                     {
@@ -344,7 +344,7 @@ namespace Core
             return null;
         }
 
-        public static String GetBoardSerialNumber()
+        public static String GetProcessorName()
         {
             // Returns the named property of the first processor object that has it, or null when
             // none does.
@@ -357,8 +357,8 @@ namespace Core
                     ManagementObject managementObject = (ManagementObject)enumerator.Current;
                     try
                     {
-                        String serialNumber = managementObject[StringTable.GetString(1941)].ToString();
-                        return serialNumber;
+                        String processorName = managementObject[StringTable.GetString(1941)].ToString();
+                        return processorName;
                     }
                     catch
                     {
@@ -375,7 +375,7 @@ namespace Core
         /// </summary>
         public static ulong GetTotalMemory()
         {
-            ulong totalMemory = (ulong)0;
+            ulong totalMemory = 0;
             // get memory size
             try
             {
@@ -400,7 +400,7 @@ namespace Core
             }
 
             // windows api
-            if (totalMemory == (ulong)0)
+            if (totalMemory == 0)
             {
                 var memoryStatus = new NativeMethods.MemoryStatus();
                 // The native call needs the record length set before it will fill in the record.
@@ -411,7 +411,7 @@ namespace Core
                 }
                 else
                 {
-                    return (ulong)0;
+                    return 0;
                 }
             }
             return totalMemory;

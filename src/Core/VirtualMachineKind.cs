@@ -1,7 +1,7 @@
 namespace Core
 {
     /// <summary>
-    /// Unknown must stay first: PlatformInfo.IsRecentRelease counts every later value.
+    /// Unknown must stay first: PlatformInfo.IsKnownVendor counts every later value.
     /// </summary>
     internal enum VirtualMachineKind
     {

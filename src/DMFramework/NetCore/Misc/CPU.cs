@@ -13,7 +13,7 @@ namespace DMFramework.NetCore.Misc
         {
             try
             {
-                this.CPUName = PlatformInfo.GetBoardSerialNumber();
+                this.CPUName = PlatformInfo.GetProcessorName();
             }
             catch
             {
