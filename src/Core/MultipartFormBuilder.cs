@@ -52,7 +52,7 @@ namespace Core
 
     private void WriteFormFields(Stream output)
     {
-      string str1 = StringTable.GetString(639);
+      string fieldFormat = StringTable.GetString(639);
       foreach (string key in this.formFields.Keys)
       {
         // isFirstPart is shared with WriteFiles, so only the first part in the whole body, field
@@ -66,20 +66,20 @@ namespace Core
           output.Write(this.nextBoundaryBytes, 0, this.nextBoundaryBytes.Length);
         // The format string is applied with a null provider, so the current culture formats the
         // key and value.
-        string s = string.Format((IFormatProvider) null, str1, new object[2]
+        string field = string.Format((IFormatProvider) null, fieldFormat, new object[2]
         {
-          (object) key,
-          (object) this.formFields[key]
+          key,
+          this.formFields[key]
         });
         // Field text is UTF-8, while the boundaries are ASCII.
-        byte[] bytes = Encoding.UTF8.GetBytes(s);
+        byte[] bytes = Encoding.UTF8.GetBytes(field);
         output.Write(bytes, 0, bytes.Length);
       }
     }
 
     private void WriteFiles(Stream output)
     {
-      string str1 = StringTable.GetString(738);
+      string fileHeaderFormat = StringTable.GetString(738);
       foreach (KeyValuePair<string, Stream> keyValuePair in this.files)
       {
         if (this.isFirstPart)
@@ -89,20 +89,20 @@ namespace Core
         }
         else
           output.Write(this.nextBoundaryBytes, 0, this.nextBoundaryBytes.Length);
-        string s = string.Format((IFormatProvider) null, str1, new object[3]
+        string fileHeader = string.Format((IFormatProvider) null, fileHeaderFormat, new object[3]
         {
-          (object) string.Empty,
-          (object) keyValuePair.Key,
-          (object) StringTable.GetString(926)
+          string.Empty,
+          keyValuePair.Key,
+          StringTable.GetString(926)
         });
-        byte[] bytes = Encoding.UTF8.GetBytes(s);
+        byte[] bytes = Encoding.UTF8.GetBytes(fileHeader);
         output.Write(bytes, 0, bytes.Length);
         // Each stream must be seekable. An empty stream adds a part with an empty body.
         // Rewinds first, so a stream that was already read is still sent from its start.
         keyValuePair.Value.Seek(0, SeekOrigin.Begin);
         // Reads to the end of the stream, however few bytes each Read gives back.
-        byte[] buffer1 = StreamUtils.StreamToByteArray(keyValuePair.Value, false);
-        output.Write(buffer1, 0, buffer1.Length);
+        byte[] content = StreamUtils.StreamToByteArray(keyValuePair.Value, false);
+        output.Write(content, 0, content.Length);
       }
     }
   }
