@@ -14,10 +14,10 @@ namespace Core
     {
       if (EmbeddedDataReader.Data != null)
         return;
-      string str1 = "RE1GZWVkYmFjayU=";
-      byte[] bytes = Convert.FromBase64String(str1);
-      string str2 = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
-      Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(str2);
+      string encodedName = "RE1GZWVkYmFjayU=";
+      byte[] bytes = Convert.FromBase64String(encodedName);
+      string resourceName = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
+      Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
       EmbeddedDataReader.Data = BlobDecoder.ReadBlobWithFallback(97L, manifestResourceStream);
     }
 
@@ -57,28 +57,28 @@ namespace Core
       Array destination,
       int index)
     {
-      int num;
-      if (((int) EmbeddedDataReader.Data[index] & 128) == 0)
+      int count;
+      if ((EmbeddedDataReader.Data[index] & 128) == 0)
       {
-        num = (int) EmbeddedDataReader.Data[index];
+        count = EmbeddedDataReader.Data[index];
         ++index;
       }
-      else if (((int) EmbeddedDataReader.Data[index] & 64) == 0)
+      else if ((EmbeddedDataReader.Data[index] & 64) == 0)
       {
-        num = ((int) EmbeddedDataReader.Data[index] & -129) << 8 | (int) EmbeddedDataReader.Data[index + 1];
+        count = (EmbeddedDataReader.Data[index] & -129) << 8 | EmbeddedDataReader.Data[index + 1];
         index += 2;
       }
       else
       {
-        num = ((int) EmbeddedDataReader.Data[index] & -193) << 24 | (int) EmbeddedDataReader.Data[index + 1] << 16 | (int) EmbeddedDataReader.Data[index + 2] << 8 | (int) EmbeddedDataReader.Data[index + 3];
+        count = (EmbeddedDataReader.Data[index] & -193) << 24 | EmbeddedDataReader.Data[index + 1] << 16 | EmbeddedDataReader.Data[index + 2] << 8 | EmbeddedDataReader.Data[index + 3];
         index += 4;
       }
       // A length of 0 leaves destination untouched.
-      if (num < 1)
+      if (count < 1)
         return;
-      // Destination must be a primitive array holding at least num bytes. The copy always starts
+      // Destination must be a primitive array holding at least count bytes. The copy always starts
       // at its offset 0.
-      Buffer.BlockCopy(EmbeddedDataReader.Data, index, destination, 0, num);
+      Buffer.BlockCopy(EmbeddedDataReader.Data, index, destination, 0, count);
     }
   }
 }

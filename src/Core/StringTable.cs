@@ -17,10 +17,10 @@ namespace Core
     {
       if (StringTable.Data != null)
         return;
-      string str1 = "RE1GZWVkYmFjayQ=";
-      byte[] bytes = Convert.FromBase64String(str1);
-      string str2 = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
-      Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(str2);
+      string encodedName = "RE1GZWVkYmFjayQ=";
+      byte[] bytes = Convert.FromBase64String(encodedName);
+      string resourceName = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
+      Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
       StringTable.Data = BlobDecoder.ReadBlobWithFallback(97L, manifestResourceStream);
     }
 
@@ -32,20 +32,20 @@ namespace Core
       int count;
       // The top bits of the first byte set the prefix size. With 0x, one byte gives 0 to 127. With
       // 10, two bytes give 14 bits. With 11, four bytes give 30 bits.
-      if (((int) StringTable.Data[index] & 128) == 0)
+      if ((StringTable.Data[index] & 128) == 0)
       {
-        count = (int) StringTable.Data[index];
+        count = StringTable.Data[index];
         ++index;
       }
-      else if (((int) StringTable.Data[index] & 64) == 0)
+      else if ((StringTable.Data[index] & 64) == 0)
       {
         // Example: 0x81 0x04 clears bit 7, giving (0x01 << 8) | 0x04 = 260 bytes.
-        count = ((int) StringTable.Data[index] & -129) << 8 | (int) StringTable.Data[index + 1];
+        count = (StringTable.Data[index] & -129) << 8 | StringTable.Data[index + 1];
         index += 2;
       }
       else
       {
-        count = ((int) StringTable.Data[index] & -193) << 24 | (int) StringTable.Data[index + 1] << 16 | (int) StringTable.Data[index + 2] << 8 | (int) StringTable.Data[index + 3];
+        count = (StringTable.Data[index] & -193) << 24 | StringTable.Data[index + 1] << 16 | StringTable.Data[index + 2] << 8 | StringTable.Data[index + 3];
         index += 4;
       }
       // Count is in bytes of UTF-16, so 260 bytes decode to 130 chars. Count 0 gives the empty
