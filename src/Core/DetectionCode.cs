@@ -1,8 +1,7 @@
 namespace Core
 {
     /// <summary>
-    /// Windows releases in release order. The step codes carry their numbers, so Step00 is
-    /// Unknown and Step09 to Step17 are Windows 2000 to Windows 8.
+    /// Windows releases in release order.
     /// </summary>
     internal enum DetectionCode
     {
@@ -25,15 +24,5 @@ namespace Core
         WindowsServer2008R2,
         Windows8,
         WindowsServer2012,
-        Step00 = 0,
-        Step09 = 9,
-        Step10 = 10,
-        Step11 = 11,
-        Step12 = 12,
-        Step13 = 13,
-        Step14 = 14,
-        Step15 = 15,
-        Step16 = 16,
-        Step17 = 17,
     }
 }

@@ -7,31 +7,31 @@ namespace Core
     internal class HardwareIdentifier
     {
         /// <summary>
-        /// Codes without their own text fall through to the hardware identifier, so unknown codes
-        /// still return a value.
+        /// Codes without their own text fall through to the hardware identifier, so every code
+        /// returns a value.
         /// </summary>
         internal static string DescribeWindowsVersion(DetectionCode code)
         {
             switch (code) {
-            case DetectionCode.Step00:
+            case DetectionCode.Unknown:
                 return StringTable.GetString(1300);
-            case DetectionCode.Step09:
+            case DetectionCode.Windows2000:
                 return StringTable.GetString(1315);
-            case DetectionCode.Step10:
+            case DetectionCode.WindowsXP:
                 return StringTable.GetString(1324);
-            case DetectionCode.Step11:
+            case DetectionCode.WindowsXP64:
                 return StringTable.GetString(1329);
-            case DetectionCode.Step12:
+            case DetectionCode.WindowsServer2003:
                 return StringTable.GetString(1352);
-            case DetectionCode.Step13:
+            case DetectionCode.WindowsVista:
                 return StringTable.GetString(1363);
-            case DetectionCode.Step14:
+            case DetectionCode.WindowsServer2008:
                 return StringTable.GetString(1386);
-            case DetectionCode.Step15:
+            case DetectionCode.Windows7:
                 return StringTable.GetString(1389);
-            case DetectionCode.Step16:
+            case DetectionCode.WindowsServer2008R2:
                 return StringTable.GetString(1416);
-            case DetectionCode.Step17:
+            case DetectionCode.Windows8:
                 return StringTable.GetString(1419);
             default:
                 return ReadHardwareId();
