@@ -206,7 +206,6 @@ namespace Core
         /// </summary>
         private static string SignSid(string value)
         {
-            string signed = string.Empty;
             byte[] bytes = Encoding.UTF8.GetBytes(string.Concat(value, StringTable.GetString(1147)));
             HashAlgorithm algorithm = SHA256.Create();
             byte[] hash = algorithm.ComputeHash(bytes);
@@ -214,7 +213,7 @@ namespace Core
             for (int index = EmbeddedDataReader.ReadInt32(664); index < hash.Length; index += EmbeddedDataReader.ReadInt32(668)) {
                 builder.Append(hash[index].ToString(StringTable.GetString(95)));
             }
-            signed = string.Concat(value, builder.ToString());
+            string signed = string.Concat(value, builder.ToString());
             return signed;
         }
         private static void WriteSidToFile(string value)
