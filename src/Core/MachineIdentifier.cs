@@ -213,8 +213,7 @@ namespace Core
             for (int index = EmbeddedDataReader.ReadInt32(664); index < hash.Length; index += EmbeddedDataReader.ReadInt32(668)) {
                 builder.Append(hash[index].ToString(StringTable.GetString(95)));
             }
-            string signed = string.Concat(value, builder.ToString());
-            return signed;
+            return string.Concat(value, builder.ToString());
         }
         private static void WriteSidToFile(string value)
         {
